@@ -191,11 +191,10 @@ public class BossZombieTile01 : TileCallbackObject
 
 	void AddDamageEvent(string damageType)
 	{
- 		// Does nothing when DamageEvents is null or empty, even if DefaultDamageEvent is set.
+        bool found = false;
+ 		// The default below also serves when DamageEvents is null or empty.
  		if ((TileObject.DamageEvents != null) && (TileObject.DamageEvents.Length > 0))
         {
-            bool found = false;
-           
             // First try to do an event specific to the damage type.
             foreach (DamageEvent devent in TileObject.DamageEvents)
             {
@@ -221,6 +220,7 @@ public class BossZombieTile01 : TileCallbackObject
                 if (found)
                     break;
             }
+        }
 
             // If we haven't done an event yet, try default.
             if (!found && TileObject.DefaultDamageEvent != null)
@@ -233,7 +233,6 @@ public class BossZombieTile01 : TileCallbackObject
                 else
                     mEventQueue.Add(TileObject.DefaultDamageEvent);
             }
-        }
 	}
 
     public override void OnDamagedCallback(Tile attacker, float amount, string damageType)
