@@ -56,12 +56,15 @@ public class UserTwitterData : MonoBehaviour
 		// Keeps this object when scenes change, so the credentials loaded below stay available.
 		DontDestroyOnLoad(this);
 		
-		// Must run before PostTweet, because m_AccessTokenResponse is only created here.
+		// Loads the credentials; PostTweet loads them itself when it is called before this has run.
 		LoadTwitterUserInfo();
 	}
 
 	public void PostTweet(String s)
 	{
+		if (m_AccessTokenResponse == null)
+			LoadTwitterUserInfo();
+		
 		// Posting needs a token; without one nothing is sent and OnPostTweet is not called.
 		if (!string.IsNullOrEmpty(m_AccessTokenResponse.Token))
 		{

@@ -21,6 +21,8 @@ public class UserTwitterDataTests
 			Assert.Contains("Game is not registered", log);
 			Assert.DoesNotContain("OnPostTweet", log);
 			Assert.Contains("OnPostTweet - failed.", Post("token", "wrong-secret"));
+			// Before its Start has run, a new object loads the tokens when it posts.
+			Assert.Contains("OnPostTweet - failed.", Post("token", "wrong-secret", false));
 			Assert.Contains("OnPostTweet - succedded.", Post("token", "token-secret"));
 		}
 		finally
@@ -30,7 +32,7 @@ public class UserTwitterDataTests
 		Assert.Equal("status 1: hello, world & co", twitter.StandardOutput.ReadToEnd().Trim());
 	}
 
-	static string Post(string token, string tokenSecret)
+	static string Post(string token, string tokenSecret, bool started = true)
 	{
 		TextWriter stdout = Console.Out;
 		var log = new StringWriter();
@@ -40,7 +42,8 @@ public class UserTwitterDataTests
 		data.CONSUMER_SECRET = "secret";
 		data.ACCESS_TOKEN = token;
 		data.ACCESS_TOKEN_SECRET = tokenSecret;
-		Example.RunFrames();
+		if (started)
+			Example.RunFrames();
 		data.PostTweet("hello, world & co");
 		Example.RunFrames();
 		Console.SetOut(stdout);
