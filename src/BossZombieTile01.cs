@@ -77,27 +77,27 @@ public class BossZombieTile01 : TileCallbackObject
 		mInfectWest = TileObject.GetEventByName(InfectWestEventName) as BossZombieTile01_InfectOtherEvent;
 		mInfectEast = TileObject.GetEventByName(InfectEastEventName) as BossZombieTile01_InfectOtherEvent;
 
-        int num = 0;
+        int numUsedEvents = 0;
         // Several entries may share an AttackName. The callback is hooked once for each distinct
         // event, and the array size covers the case where every name differs.
         string[] usedEvents = new string[GroundPoundEvents.Length];
-        foreach (GorillaGroundPoundEventData events in GroundPoundEvents)
+        foreach (GorillaGroundPoundEventData eventData in GroundPoundEvents)
         {
-            bool continued = false;
-            for (int i = 0; i < num; i++)
+            bool alreadyHooked = false;
+            for (int i = 0; i < numUsedEvents; i++)
             {
-                if (usedEvents[i] == events.AttackName)
+                if (usedEvents[i] == eventData.AttackName)
                 {
-                    continued = true;
+                    alreadyHooked = true;
                     break;
                 }
             }
-            if (continued)
+            if (alreadyHooked)
                 continue;
 
-            TileEvent tEvent = TileObject.GetEventByName(events.AttackName);
+            TileEvent tEvent = TileObject.GetEventByName(eventData.AttackName);
             tEvent.Callback = SuperAttackCallback;
-            usedEvents[num++] = events.AttackName;
+            usedEvents[numUsedEvents++] = eventData.AttackName;
         }
 	}
     void Update()
