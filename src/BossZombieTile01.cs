@@ -108,14 +108,11 @@ public class BossZombieTile01 : TileCallbackObject
 		{
             // Ground-pound events get their data from a separate counter. It stays in step with
             // mGroundPoundEventIndex while only OnDamagedCallback queues them.
-            if(mEventQueue[0] is GorillaGroundPoundEvent)
+            GorillaGroundPoundEvent grEvent = mEventQueue[0] as GorillaGroundPoundEvent;
+            if (grEvent != null)
             {
-                GorillaGroundPoundEvent grEvent = mEventQueue[0] as GorillaGroundPoundEvent;
-                if (grEvent != null)
-                {
-                    grEvent.EventData = GroundPoundEvents[mGroundPoundDamageIndex];
-                    mGroundPoundDamageIndex++;
-                }
+                grEvent.EventData = GroundPoundEvents[mGroundPoundDamageIndex];
+                mGroundPoundDamageIndex++;
             }
 
 	        // Cancels any completion check left from an earlier run of this event before it starts
@@ -160,7 +157,7 @@ public class BossZombieTile01 : TileCallbackObject
 
         Gizmos.color = new Color(0, 1, 0, 0.4f); // Green for collider.
         CapsuleCollider col = collider as CapsuleCollider;
-        Gizmos.DrawSphere(base.gameObject.transform.position + col.center, col.radius);
+        Gizmos.DrawSphere(gameObject.transform.position + col.center, col.radius);
     }
 
     /// <summary>
