@@ -1,7 +1,3 @@
-using UnityEngine;
-using System.Xml.Serialization;
-using System.Security.Cryptography.X509Certificates;
-
 namespace Twitter
 {
 	/// <summary>
@@ -9,10 +5,6 @@ namespace Twitter
 	/// </summary>
 	public class RequestTokenResponse
 	{
-		public RequestTokenResponse()
-		{
-		}
-
 		public string Token { get; set; }
 		public string TokenSecret { get; set; }
 	}
@@ -22,10 +14,6 @@ namespace Twitter
 	/// </summary>
 	public class AccessTokenResponse
 	{
-		public AccessTokenResponse()
-		{
-		}
-
 		public string Token { get; set; }
 		public string TokenSecret { get; set; }
 		public string UserId { get; set; }
