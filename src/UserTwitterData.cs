@@ -1,8 +1,5 @@
 using UnityEngine;
 using System;
-using System.Text;
-using System.Xml.Serialization;
-using System.Security.Cryptography.X509Certificates;
 using Twitter;
 
 /// <summary>
@@ -60,7 +57,7 @@ public class UserTwitterData : MonoBehaviour
 		LoadTwitterUserInfo();
 	}
 
-	public void PostTweet(String s)
+	public void PostTweet(String text)
 	{
 		if (m_AccessTokenResponse == null)
 			LoadTwitterUserInfo();
@@ -75,7 +72,7 @@ public class UserTwitterData : MonoBehaviour
 			Debug.LogWarning("Game is not registered");
 			return;
 		}
-		StartCoroutine(API.PostTweet(s, CONSUMER_KEY, CONSUMER_SECRET, m_AccessTokenResponse, OnPostTweet));
+		StartCoroutine(API.PostTweet(text, CONSUMER_KEY, CONSUMER_SECRET, m_AccessTokenResponse, OnPostTweet));
 	}
 	
 	/// <summary>
